@@ -59,6 +59,9 @@ namespace DORTATEC.Integration
             return list;
         }
 
+        /// <summary>
+        /// 名称列表
+        /// </summary>
         private static List<string> LoadList(string type, string user)
         {
             return FirstColumn(Items(type, user)) ?? new List<string>();
@@ -81,41 +84,65 @@ namespace DORTATEC.Integration
             return hash;
         }
 
+        /// <summary>
+        /// 用户的角色名
+        /// </summary>
         public static List<string> GetUserRoleName(string user)
         {
             return FirstColumn(Query("SELECT RoleName FROM UserRole WHERE UserName = @user", user));
         }
 
+        /// <summary>
+        /// 功能
+        /// </summary>
         public static List<string> LoadFuncationList(string user = null)
         {
             return LoadList("Funcation", user);
         }
 
+        /// <summary>
+        /// 指挥调度、指挥部
+        /// </summary>
         public static List<string> LoadCrmDeptList(string user = null)
         {
             return LoadList("CrmDept", user);
         }
 
+        /// <summary>
+        /// 预案
+        /// </summary>
         public static List<string> LoadPlanList(string user)
         {
             return LoadList("Plan", user);
         }
 
+        /// <summary>
+        /// 平面图
+        /// </summary>
         public static Hashtable LoadMapList(string user = null)
         {
             return LoadHash("Map", user);
         }
 
+        /// <summary>
+        /// 设备
+        /// </summary>
         public static Hashtable LoadDeviceList(string user = null)
         {
             return LoadHash("Device", user);
         }
 
+        /// <summary>
+        /// 信息点
+        /// </summary>
         public static Hashtable LoadInfoPointList(string user = null)
         {
             return LoadHash("InfoPoint", user);
         }
 
+        /// <summary>
+        /// 区域
+        /// </summary>
         public static Hashtable LoadRegionList()
         {
             return LoadHash("Region", null);
