@@ -24,9 +24,9 @@ public class RightManagerTests
     }
 
     /// <summary>
-    /// 运行call，用定时器关闭其间弹出的消息框和配置窗口，返回关闭的窗口数
+    /// 运行call，用定时器关闭其间弹出的消息框和配置窗口（先对配置窗口做first），返回关闭的窗口数
     /// </summary>
-    static int Closing(Func<bool> call, bool expected)
+    static int Closing(Func<bool> call, bool expected, Action<Form> first = null)
     {
         int closed = 0;
         Timer timer = new Timer { Interval = 300 };
@@ -34,6 +34,12 @@ public class RightManagerTests
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
+                if (first != null && form.Text == PublicMessage.g_ststrConfigPath)
+                {
+                    form.BeginInvoke(first, form);
+                    first = null;
+                    return;
+                }
                 form.Close();
                 closed++;
             }
@@ -77,12 +83,15 @@ public class RightManagerTests
     [Fact]
     public void InitDataLoadsWhatTheRolesGrant()
     {
+        Assert.True(RightManager.InitData("admin"));
         Assert.True(RightManager.InitData("zhang"));
         Assert.Equal(new[] { "报警", "监控" }, RightManager.ArrayFuncation);
         Assert.Equal(new[] { "指挥部" }, RightManager.ArrayCrmDept);
         Assert.Equal(new[] { "防汛预案" }, RightManager.ArrayPlans);
         Assert.Equal(new[] { "M1" }, Keys(RightManager.HashMap));
         Assert.Equal(new[] { "V1", "V2" }, Keys(RightManager.HashDevice));
+        Assert.Empty(RightManager.HashInfoPoint);
+        Assert.Empty(RightManager.HashRegion);
         Assert.Equal("U1", PublicMessage.g_stUserInfo.UserGuid);
     }
 
@@ -92,6 +101,15 @@ public class RightManagerTests
         Assert.Equal(0, Closing(() => RightManager.InitData("li"), false));
         // 功能表为空：提示“数据库连接超时”，再打开配置窗口
         Assert.Equal(2, Closing(() => RightManager.InitData("wang"), false));
+
+        // 配置窗口里保存无效的内容：提示，不写文件
+        string config = File.ReadAllText(PublicMessage.g_ststrConfigPath);
+        Closing(() => RightManager.InitData("wang"), false, form =>
+        {
+            form.Controls[0].Text = "<Config>";
+            ((Button)form.Controls[1]).PerformClick();
+        });
+        Assert.Equal(config, File.ReadAllText(PublicMessage.g_ststrConfigPath));
     }
 
     [Fact]

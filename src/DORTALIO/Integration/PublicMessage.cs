@@ -18,17 +18,33 @@ namespace DORTATEC
         public static List<string> g_staryFinishedWebService = new List<string>();
         public static LoginInfo g_stUserInfo = new LoginInfo();
         public static string g_ststrConfigPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config.xml");
-        public static string g_ststrConnectionString = ReadConnectionString();
+        public static string g_ststrConnectionString = ReadConnectionString(ReadConfigXML());
 
         /// <summary>
-        /// 从Config.xml读取数据库连接串
+        /// Config.xml的内容；文件不存在时为空
         /// </summary>
         /// <returns></returns>
-        private static string ReadConnectionString()
+        private static string ReadConfigXML()
         {
-            XmlDocument doc = new XmlDocument();
-            doc.Load(g_ststrConfigPath);
-            return doc.SelectSingleNode("/Config/ConnectionString").InnerText;
+            return File.Exists(g_ststrConfigPath) ? File.ReadAllText(g_ststrConfigPath) : "";
+        }
+
+        /// <summary>
+        /// 从Config.xml的内容读取数据库连接串；内容无效或缺少连接串时返回null
+        /// </summary>
+        /// <returns></returns>
+        private static string ReadConnectionString(string strXml)
+        {
+            try
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(strXml);
+                return doc.SelectSingleNode("/Config/ConnectionString").InnerText;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         /// <summary>
@@ -38,12 +54,18 @@ namespace DORTATEC
         public static void OpenConfigXML(int iType)
         {
             Form form = new Form { Text = g_ststrConfigPath, Width = 700, Height = 300 };
-            TextBox box = new TextBox { Multiline = true, Dock = DockStyle.Fill, Text = File.ReadAllText(g_ststrConfigPath) };
+            TextBox box = new TextBox { Multiline = true, Dock = DockStyle.Fill, Text = ReadConfigXML() };
             Button save = new Button { Text = "保存", Dock = DockStyle.Bottom };
             save.Click += delegate
             {
+                string strConnectionString = ReadConnectionString(box.Text);
+                if (strConnectionString == null)
+                {
+                    MessageBox.Show("配置文件无效，未保存！");
+                    return;
+                }
                 File.WriteAllText(g_ststrConfigPath, box.Text);
-                g_ststrConnectionString = ReadConnectionString();
+                g_ststrConnectionString = strConnectionString;
                 form.Close();
             };
             form.Controls.Add(box);

@@ -116,6 +116,9 @@ namespace DORTATEC.Integration
                     HashMap = RightDataAccess.LoadMapList(user);
                     //加载设备
                     HashDevice = RightDataAccess.LoadDeviceList(user);
+                    //清掉前一个用户的信息点、区域
+                    HashInfoPoint = new Hashtable();
+                    HashRegion = new Hashtable();
                 }
 
                 return true;
